@@ -120,7 +120,7 @@ namespace NormeZa.Last.KeyHook
 
     int keyboardHook_HookInvoked(object sender, HookEventArgs e)
     {
-      int keyPressed = HookStuff.GetKeyPressed(e);
+      int keyPressed = LocalWindowsHook.GetKeyPressed(e);
       if (e.wParam == KeyDown) {
         if (keyPressed == LeftArrow || keyPressed == RightArrow) {
           lock(despatchQueue) {

@@ -29,9 +29,9 @@ namespace NormeZa.Last.MediaPlayer
         /// being tracked.
         /// </summary>
         private int previousElapsedTime = -1;
-        private string previousTitle = "";
-        private string previousAlbum = "";
-        private string previousArtist = "";
+        private string previousTitle;
+        private string previousAlbum;
+        private string previousArtist;
 
         public MediaPlayerForm()
         {
