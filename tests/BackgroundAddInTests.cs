@@ -101,26 +101,61 @@ namespace NormeZa.Tests
         }
 
         [Fact]
-        public void NothingHappensWhileNoPlayerRuns()
+        public void NothingHappensWhileNoPlayerRunsThenQueuingMakesThePlayerOnTheFormsThread()
         {
             using (var host = new FormHost())
             {
                 host.Form.QueueUrl("http://localhost/music/One.mp3", true);
                 host.NoMoreEvents();
+                using (Running.Wmplayer())
+                {
+                    host.Form.QueueUrl("http://localhost/music/One.mp3", true);
+                    AssertEvent(true, "One", host.Next());
+                    Assert.True(host.Form.Controls[0].InvokeRequired, "player control made off the form's thread");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Key input whose keys after the first come once a handler runs, and that says when the
+        /// hook has read all of it.
+        /// </summary>
+        sealed class KeyInput : StringReader
+        {
+            public readonly ManualResetEventSlim Handling = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim AllRead = new ManualResetEventSlim();
+            int linesRead;
+
+            public KeyInput(string keys) : base(keys) { }
+
+            public override string ReadLine()
+            {
+                if (linesRead++ > 0) Handling.Wait(3000);
+                var line = base.ReadLine();
+                if (line == null) AllRead.Set();
+                return line;
             }
         }
 
         [Fact]
-        public void HookerRaisesArrowKeyDownsOnlyInPressOrder()
+        public void HookerRaisesArrowKeyDownsOnlyInPressOrderWhileAHandlerIsSlow()
         {
             var lefts = new BlockingCollection<bool>();
-            Console.SetIn(new StringReader("Left\nA\nRight\nUp\nLeft\n"));
+            var input = new KeyInput("Left\nA\nRight\nUp\nLeft\n");
+            Console.SetIn(input);
+            bool? keysReadDuringFirstHandler = null;
             var hooker = new Hooker();
-            hooker.ArrowKey += (sender, e) => lefts.Add(e.Left);
+            hooker.ArrowKey += (sender, e) =>
+            {
+                input.Handling.Set();
+                if (keysReadDuringFirstHandler == null) keysReadDuringFirstHandler = input.AllRead.Wait(3000);
+                lefts.Add(e.Left);
+            };
             hooker.Start();
             var seen = new List<bool>();
-            while (lefts.TryTake(out var left, 1000)) seen.Add(left);
+            while (lefts.TryTake(out var left, 4000)) seen.Add(left);
             Assert.Equal(new[] { true, false, true }, seen);
+            Assert.True(keysReadDuringFirstHandler, "the hook waited for a handler");
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace NormeZa.Last
           lines.Add(currentLine + message);
           currentLine.Length = 0;
           // Oldest lines go first; with MaxLines at zero or below, no line is kept.
-          while (lines.Count > maxLines) {
+          while (lines.Count > 0 && lines.Count > maxLines) {
               lines.RemoveAt(0);
           }
         }

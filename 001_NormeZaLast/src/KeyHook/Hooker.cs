@@ -86,7 +86,7 @@ namespace NormeZa.Last.KeyHook
         InstallWindowsHook();
       }
       catch (Exception e) {
-        Trace.TraceError("Error installing windows hook", e);
+        Trace.TraceError("Error installing windows hook: {0}", e);
         initializedException = e;
       }
       finally {
@@ -149,12 +149,12 @@ namespace NormeZa.Last.KeyHook
               Monitor.Wait(despatchQueue);
             }
             e = despatchQueue.Dequeue();
-            // Handlers run while the queue is locked, so only one event is raised at a time and
-            // the hook waits to enqueue until they return.
-            p = arrowKeyHandlers;
-            if (p != null) {
-              p(this, e);
-            }
+          }
+          // Handlers run on this one thread, so only one event is raised at a time, and with the
+          // queue unlocked, so the hook goes on enqueuing while they run.
+          p = arrowKeyHandlers;
+          if (p != null) {
+            p(this, e);
           }
         }
       catch(Exception e) {

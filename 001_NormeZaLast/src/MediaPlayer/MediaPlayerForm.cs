@@ -32,6 +32,7 @@ namespace NormeZa.Last.MediaPlayer
         private string previousTitle;
         private string previousAlbum;
         private string previousArtist;
+        private int previousDuration;
 
         public MediaPlayerForm()
         {
@@ -94,8 +95,9 @@ namespace NormeZa.Last.MediaPlayer
 
         private bool InitializedWindowsMediaPlayer()
         {
-            // QueueUrl and StopPlaying marshal with Invoke, so they can be reached off the UI
-            // thread. The lock keeps a second player control from being created.
+            // QueueUrl, Next and StopPlaying can be reached off the UI thread: the player control
+            // is created on the UI thread all the same. The lock keeps a second one from being made.
+            if (InvokeRequired) return (bool)Invoke(new Func<bool>(InitializedWindowsMediaPlayer));
             lock (this)
             {
                 if (windowsMediaPlayer != null)
@@ -113,7 +115,7 @@ namespace NormeZa.Last.MediaPlayer
                     remotedWindowsMediaPlayer = new RemotedWindowsMediaPlayer();
 
                     // Adding the control can throw. It is tried up to ten times, 500 ms apart,
-                    // which can block for about five seconds.
+                    // which can block for about five seconds; the tenth failure gives up.
                     for (int i = 0; i < 10; i++)
                     {
                         try
@@ -124,6 +126,7 @@ namespace NormeZa.Last.MediaPlayer
                         catch (Exception e)
                         {
                             Trace.TraceError("Error adding RemotedWIndowsMedia Player: {0}", e);
+                            if (i == 9) throw;
                             Thread.Sleep(500);
                         }
                     }
@@ -183,8 +186,8 @@ namespace NormeZa.Last.MediaPlayer
         {
             if (InitializedWindowsMediaPlayer())
             {
-                // Skipping goes through the Media Center transport, not the player object, so no
-                // Invoke is used.
+                // Skipping goes through the Media Center transport, not the player object, so the
+                // skip itself is not invoked.
                 AddInHost.Current.MediaCenterEnvironment.MediaExperience.Transport.SkipForward();
             }
         }
@@ -262,7 +265,7 @@ namespace NormeZa.Last.MediaPlayer
                 {
                     if (previousTitle != null)
                     {
-                        OnTrackStoppedOrStarted(new TrackStoppedOrStartedEventArgs(false, previousTitle, previousAlbum, previousArtist, previousElapsedTime, duration));
+                        OnTrackStoppedOrStarted(new TrackStoppedOrStartedEventArgs(false, previousTitle, previousAlbum, previousArtist, previousElapsedTime, previousDuration));
                     }
                     OnTrackStoppedOrStarted(new TrackStoppedOrStartedEventArgs(true, title, album, artist, duration));
 
@@ -277,6 +280,7 @@ namespace NormeZa.Last.MediaPlayer
                 previousTitle = title;
                 previousArtist = artist;
                 previousAlbum = album;
+                previousDuration = duration;
                 previousElapsedTime = elapsed;
             }
             catch (Exception ex)
