@@ -97,7 +97,10 @@ namespace NormeZa.Last.MediaPlayer
         {
             // QueueUrl, Next and StopPlaying can be reached off the UI thread: the player control
             // is created on the UI thread all the same. The lock keeps a second one from being made.
-            if (InvokeRequired) return (bool)Invoke(new Func<bool>(InitializedWindowsMediaPlayer));
+            if (InvokeRequired)
+            {
+                return (bool)Invoke(new Func<bool>(InitializedWindowsMediaPlayer));
+            }
             lock (this)
             {
                 if (windowsMediaPlayer != null)
@@ -126,7 +129,10 @@ namespace NormeZa.Last.MediaPlayer
                         catch (Exception e)
                         {
                             Trace.TraceError("Error adding RemotedWIndowsMedia Player: {0}", e);
-                            if (i == 9) throw;
+                            if (i == 9)
+                            {
+                                throw;
+                            }
                             Thread.Sleep(500);
                         }
                     }
