@@ -82,13 +82,13 @@ namespace NormeZa.Last.MediaPlayer
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "MediaPlayerForm";
             this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
-            this.Load += new System.EventHandler(this.MediaPlayerInfo_Load);
+            this.Load += new System.EventHandler(this.MediaPlayerForm_Load);
             this.ResumeLayout(false);
         }
 
         #endregion
 
-        private void MediaPlayerInfo_Load(object sender, EventArgs e)
+        private void MediaPlayerForm_Load(object sender, EventArgs e)
         {
             InitializedWindowsMediaPlayer();
         }
@@ -145,7 +145,7 @@ namespace NormeZa.Last.MediaPlayer
                 }
                 catch (Exception e)
                 {
-                    Trace.TraceInformation(string.Format("Error creating RemotedWindowsMediaPlayer: {0}", e));
+                    Trace.TraceInformation("Error creating RemotedWindowsMediaPlayer: {0}", e);
                     return false;
                 }
             }
